@@ -128,6 +128,7 @@ public class GameTests
         Run(0.35f);
         Assert.Equal("11", GameScene.Inst.textTime.text);
         Assert.Contains("sound: wrong", output.ToString());
+        Assert.DoesNotContain("sound: right", output.ToString());
 
         Run(1.2f);
         Assert.False(AnyMarked());
