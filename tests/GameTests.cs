@@ -79,6 +79,18 @@ public class GameTests
         Assert.All(Column(0), word => Assert.Contains(lines, line => line.StartsWith(word + "-")));
         Assert.All(Column(1), word => Assert.Contains(lines, line => line.EndsWith("-" + word)));
         Assert.Contains("ad: banner shown", output.ToString());
+
+        // A word list that ends with a newline deals only its pairs, through every key.
+        Host.Launch();
+        Host.Do("start");
+        GameScene.Inst.texAsset = new TextAsset(string.Join("\n", lines) + "\n");
+        Run(Host.Frame);
+        for (int round = 0; round < lines.Length; round++)
+        {
+            Assert.Contains(Key(), lines);
+            TapPair(true);
+            Run(1.7f);
+        }
     }
 
     [Fact]
