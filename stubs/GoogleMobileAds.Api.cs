@@ -85,5 +85,13 @@ namespace GoogleMobileAds.Api
                 Console.WriteLine("ad: interstitial shown");
             }
         }
+
+        /// <summary>
+        /// Releases the ad; it can't be shown after.
+        /// </summary>
+        public void Destroy()
+        {
+            loaded = false;
+        }
     }
 }
