@@ -1,4 +1,4 @@
-// The game's jobs, played through the player's scenes on the stand-in engine, its clock stepped.
+// The game played through the player's scenes on the stand-in engine, its clock stepped.
 // One class, so the tests run one at a time: the engine and the singletons are static.
 using System;
 using System.IO;
